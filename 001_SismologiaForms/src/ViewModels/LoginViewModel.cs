@@ -1,0 +1,105 @@
+using Microsoft.AppCenter.Crashes;
+using Prism.Commands;
+using Prism.Navigation;
+using Prism.Services;
+using Sismologia.Forms.Interfaces;
+using Sismologia.Forms.Models;
+using Sismologia.Forms.Services;
+using Sismologia.Forms.Views;
+using System;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Sismologia.Forms.ViewModels
+{
+    /// <summary>
+    /// Signs the user in before commenting, then replaces itself with the comment page for the same
+    /// quake.
+    /// </summary>
+    public class LoginViewModel : ViewModelBase
+    {
+        private readonly ILoginService _loginService;
+        private readonly IResourceService _resourceService;
+        private readonly IPageDialogService _pageDialogService;
+        private string _temblor;
+        private readonly ILogger _logger;
+
+        public LoginViewModel(ILoginService loginService,
+            IPageDialogService pageDialogService,
+            IResourceService resourceService,
+            INavigationService navigationService,
+            ILogger logger) : base(navigationService)
+        {
+            this._loginService = loginService;
+            this._resourceService = resourceService;
+            this._pageDialogService = pageDialogService;
+            _logger = logger;
+        }
+
+        /// <summary>
+        /// The quake passed here is forwarded to Comentar after a successful login.
+        /// </summary>
+        public void Init(string temblor)
+        {
+            _temblor = temblor;
+        }
+
+        private bool _conectando;
+
+        /// <summary>
+        /// Bound to the busy indicator while the identity provider call runs.
+        /// </summary>
+        public bool Conectando
+        {
+            get { return _conectando; }
+            set { SetProperty(ref _conectando, value); }
+        }
+
+        private Command<ProveedorIdentidad> _doLoginCommand;
+
+        public Command<ProveedorIdentidad> DoLoginCommand
+        {
+            get
+            {
+                if (_doLoginCommand == null)
+                {
+                    _doLoginCommand = new Command<ProveedorIdentidad>(async (pi) =>
+                    {
+                        Conectando = true;
+
+                        // A null result means authentication failed; it is shown as an error
+                        // alert.
+                        var r = await _loginService.AutenticarAsync(pi);
+
+                        Conectando = false;
+
+                        if (r != null)
+                        {
+                            // Stored user details let later screens know who is commenting without
+                            // logging in again.
+                            Preferences.Set("UserName", r.UserName);
+                            Preferences.Set("UserProfilePicture", r.UserProfilePicture);
+                            Preferences.Set("UserId", r.Id);
+                            Preferences.Set("ProveedorIdentidad", r.ProveedorIdentidad.ToString());
+
+                            _logger.Trace("LoginViewModel: cerrando");
+                            var parameters = new NavigationParameters();
+                            parameters.Add("temblor", _temblor);
+                            // "../" removes the login page, so going back from Comentar skips it.
+                            var resultado = await NavigationService.NavigateAsync("../Comentar", parameters);
+                            var ss = resultado.Success;
+                        }
+                        else
+                        {
+                            await _pageDialogService.DisplayAlertAsync("Error", "Ocurrió un error al autenticar.", "Ok");
+                        }
+
+
+                    });
+                }
+
+                return _doLoginCommand;
+            }
+        }
+    }
+}

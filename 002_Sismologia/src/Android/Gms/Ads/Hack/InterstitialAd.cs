@@ -1,0 +1,51 @@
+using System;
+using Android.Content;
+using Android.Runtime;
+using Java.Interop;
+
+namespace Android.Gms.Ads.Hack
+{
+    // com.google.android.gms.ads.interstitial.InterstitialAd
+    public abstract class InterstitialAd : global::Java.Lang.Object
+    {
+        /// <summary>
+        /// JNI handle to the Java class; the static load call is resolved through it by name.
+        /// </summary>
+        private static readonly JniPeerMembers _members = new XAPeerMembers("com/google/android/gms/ads/interstitial/InterstitialAd", typeof(InterstitialAd));
+
+        protected InterstitialAd()
+        {
+        }
+
+        /// <summary>
+        /// Calls the static Java load method directly; null managed arguments become null Java
+        /// references and the result arrives only through the callback.
+        /// </summary>
+        public static unsafe void Load(global::Android.Content.Context context, string adUnit, global::Android.Gms.Ads.AdRequest request, global::Android.Gms.Ads.AdLoadCallback callback)
+        {
+            // Local reference to a Java copy of adUnit, released in finally even if the call
+            // throws.
+            IntPtr native_adUnit = JNIEnv.NewString(adUnit);
+            try
+            {
+                JniArgumentValue* __args = stackalloc JniArgumentValue[4];
+                __args[0] = new JniArgumentValue((context == null) ? IntPtr.Zero : ((global::Java.Lang.Object)context).Handle);
+                __args[1] = new JniArgumentValue(native_adUnit);
+                __args[2] = new JniArgumentValue((request == null) ? IntPtr.Zero : ((global::Java.Lang.Object)request).Handle);
+                __args[3] = new JniArgumentValue((callback == null) ? IntPtr.Zero : ((global::Java.Lang.Object)callback).Handle);
+                // The signature string must match the Java method exactly or lookup fails at
+                // runtime.
+                _members.StaticMethods.InvokeVoidMethod("load.(Landroid/content/Context;Ljava/lang/String;Lcom/google/android/gms/ads/AdRequest;Lcom/google/android/gms/ads/interstitial/InterstitialAdLoadCallback;)V", __args);
+            }
+            finally
+            {
+                JNIEnv.DeleteLocalRef(native_adUnit);
+                // Keeps the managed peers reachable until the native call returns, so their
+                // handles stay valid during it.
+                GC.KeepAlive(context);
+                GC.KeepAlive(request);
+                GC.KeepAlive(callback);
+            }
+        }
+    }
+}
