@@ -12,7 +12,7 @@ namespace Sismologia.Forms.Services
 	{
 		readonly string Filename = Path.Combine(FileSystem.AppDataDirectory, "usuario.json");
 
-		readonly string authenticationUrl = "https://sismologia-api.example/auth/";
+		readonly string authenticationUrl = Constants.ApiUrl + "auth/";
 
 		Usuario? _usuario;
 		readonly IPersistenciaService _persistenciaService;

@@ -1,16 +1,16 @@
 using Sismologia.Forms.Interfaces;
-using System;
+using Sismologia.Forms.Resources;
 
 namespace Sismologia.Forms.Services
 {
     /// <summary>
-    /// The indexer throws on every lookup.
+    /// Looks texts up by name in AppResources; an unknown name gives null.
     /// </summary>
     public class ResourceService : IResourceService
     {
         public string this[string t]
         {
-            get => throw new NotImplementedException();
+            get => AppResources.ResourceManager.GetString(t, AppResources.Culture);
         }
     }
 }

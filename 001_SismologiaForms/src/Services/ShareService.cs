@@ -1,16 +1,16 @@
 using Sismologia.Forms.Interfaces;
-using System;
+using Xamarin.Essentials;
 
 namespace Sismologia.Forms.Services
 {
     /// <summary>
-    /// Calling this always throws.
+    /// Opens the platform share sheet with a title, a text and a link.
     /// </summary>
     public class ShareService : IShareService
     {
         public void ShareTextUrl(string titulo, string texto, string url)
         {
-            throw new NotImplementedException();
+            Share.RequestAsync(new ShareTextRequest { Title = titulo, Text = texto, Uri = url });
         }
     }
 }

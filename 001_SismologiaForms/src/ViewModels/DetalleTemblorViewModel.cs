@@ -175,6 +175,17 @@ namespace Sismologia.Forms.ViewModels
             base.OnNavigatedFrom(parameters);
         }
 
+        /// <summary>
+        /// Runs each time the page appears: ads follow the purchase state, and a quake already
+        /// shown is reloaded, so a comment sent from the pages above it shows on return.
+        /// </summary>
+        public async Task Activado()
+        {
+            await AdsService.CheckAdsVisible();
+            if (!string.IsNullOrEmpty(_temblorId))
+                Refrescar(_temblorId);
+        }
+
         ICommand _refrescarCommand;
         public ICommand RefrescarCommand => _refrescarCommand ?? (_refrescarCommand = new Command(() => Refrescar(_temblorId)));
 

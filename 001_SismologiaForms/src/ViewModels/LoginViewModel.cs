@@ -21,7 +21,7 @@ namespace Sismologia.Forms.ViewModels
         private readonly ILoginService _loginService;
         private readonly IResourceService _resourceService;
         private readonly IPageDialogService _pageDialogService;
-        private string _temblor;
+        private object _temblor;
         private readonly ILogger _logger;
 
         public LoginViewModel(ILoginService loginService,
@@ -42,6 +42,11 @@ namespace Sismologia.Forms.ViewModels
         public void Init(string temblor)
         {
             _temblor = temblor;
+        }
+
+        public override void Initialize(INavigationParameters parameters)
+        {
+            _temblor = parameters["temblor"];
         }
 
         private bool _conectando;

@@ -223,7 +223,7 @@ namespace Sismologia.Forms.ViewModels
 
                     var parameters = new NavigationParameters();
                     parameters.Add("latlng", ll);
-                    await NavigationService.NavigateAsync("MapView", parameters);
+                    await NavigationService.NavigateAsync("Mapa", parameters);
                 });
             }
         }

@@ -142,7 +142,7 @@ namespace Sismologia.Forms.ViewModels
         public ICommand MainViewCommand => new Command(async () =>
         {
 
-            await NavigationService.NavigateAsync("MainView");
+            await NavigationService.NavigateAsync("/MyNavigationPage/MainPage");
         });
 
         private ICommand _seleccionarTemblorCommand;

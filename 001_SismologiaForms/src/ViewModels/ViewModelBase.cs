@@ -29,6 +29,17 @@ namespace Sismologia.Forms.ViewModels
 
         protected INavigationService NavigationService { get; private set; }
 
+        private string _title;
+
+        /// <summary>
+        /// The page title that a view model may set.
+        /// </summary>
+        public string Title
+        {
+            get => _title;
+            set => SetProperty(ref _title, value);
+        }
+
         public virtual void Destroy()
         {
         }

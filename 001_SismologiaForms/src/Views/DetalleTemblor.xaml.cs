@@ -15,11 +15,16 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading;
+using System.Threading.Tasks;
+using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Color = Mapsui.Styles.Color;
 using Brush = Mapsui.Styles.Brush;
 using Font = Mapsui.Styles.Font;
+using Permissions = Xamarin.Essentials.Permissions;
+using PermissionStatus = Xamarin.Essentials.PermissionStatus;
+using AppCenterAnalytics = Microsoft.AppCenter.Analytics.Analytics;
 
 namespace Sismologia.Forms.Views
 {
@@ -40,12 +45,19 @@ namespace Sismologia.Forms.Views
 
         public DetalleTemblor()
         {
-            InitializeComponent();
+            Inicializar();
             // The view model comes from the BindingContext set in XAML by InitializeComponent, so
             // it must run first. InicializaMapa subscribes to _vm and fails if the context is not
             // a DetalleTemblorViewModel.
             _vm = (DetalleTemblorViewModel)BindingContext;
             InicializaMapa();
+            ListaComentarios.ItemTemplate = new DataTemplate(() => new ComentarioTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
+        }
+
+        public DetalleTemblor(INavigationService navigationServce) : this()
+        {
+            AppCenterAnalytics.TrackEvent($"Entró al View: {GetType().Name}");
+
         }
 
         private void InicializaMapa()
@@ -116,6 +128,9 @@ namespace Sismologia.Forms.Views
             base.OnAppearing();
 
             cancel = new CancellationTokenSource();
+            // Unlike the constructor event, this fires on every appearance and adds Title; a null
+            // Title interpolates as empty text.
+            AppCenterAnalytics.TrackEvent($"Entró al View: {GetType().Name} y el temblor {Title} ");
 
             await _vm.Activado();
         }
@@ -223,10 +238,10 @@ namespace Sismologia.Forms.Views
 
         private static Color ColorTemblor(Temblor p)
         {
-            if (p.Grado > 0 && p.Grado <= 12)
+            if (p.Grado > 0 && p.Grado < colores.Length)
             {
-                // Grades 1 to 12 index colores directly; a grade of 0, a negative grade or a grade
-                // above 12 falls back to colores[0].
+                // Grades 1 to 9 index colores directly; a grade of 0, a negative grade or a grade
+                // above 9 falls back to colores[0].
                 return colores[p.Grado];
             }
             return colores[0];
@@ -274,6 +289,117 @@ namespace Sismologia.Forms.Views
             {
                 DataSource = dataSource
             };
+        }
+
+        /// <summary>
+        /// Static, so shared by every page instance.
+        /// </summary>
+        public static bool AdsInitialized = false;
+
+        /// <summary>
+        /// Ten entries from white to red, so indexes run zero to nine.
+        /// </summary>
+        private static readonly Mapsui.Styles.Color[] colores = new Mapsui.Styles.Color[] { new Mapsui.Styles.Color(255, 255, 255, 255),
+            new Mapsui.Styles.Color(255, 210, 22, 255), new Mapsui.Styles.Color(255, 187, 20, 255), new Mapsui.Styles.Color(255, 163, 19, 255),
+            new Mapsui.Styles.Color(255, 139, 18, 255), new Mapsui.Styles.Color(255, 114, 17, 255), new Mapsui.Styles.Color(255, 90, 16, 255),
+            new Mapsui.Styles.Color( 255, 65, 15, 255), new Mapsui.Styles.Color(255, 37, 13, 255), new Mapsui.Styles.Color(255, 0, 13, 255) };
+
+        /// <summary>
+        /// Twelve entries, index zero white, one more than the magnitude scale.
+        /// </summary>
+        private static readonly Mapsui.Styles.Color[] coloresMercalli = new Mapsui.Styles.Color[] { new Mapsui.Styles.Color(255, 255, 255, 255),
+            new Mapsui.Styles.Color(191, 204, 255, 255),new Mapsui.Styles.Color(153, 153, 255, 255),new Mapsui.Styles.Color(136, 255, 255, 255),
+            new Mapsui.Styles.Color(125, 248, 148, 255),new Mapsui.Styles.Color(255, 255, 0, 255),new Mapsui.Styles.Color(255, 221, 0, 255),
+            new Mapsui.Styles.Color(255, 145, 0, 255),new Mapsui.Styles.Color(255, 0, 0, 255),new Mapsui.Styles.Color(221, 0, 13, 255),
+            new Mapsui.Styles.Color(136, 0, 13, 255),new Mapsui.Styles.Color(68, 0, 13, 255) };
+
+        async Task LoadAdsAfterDelay()
+        {
+                // Cancelling the token ends the wait early and throws TaskCanceledException, so
+                // LoadAds is never reached for a cancelled delay.
+                await Task.Delay(2000, cancel.Token);
+                // LoadAds touches the page, and the continuation after Task.Delay may resume off
+                // the UI thread, so it is marshalled back.
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    LoadAds();
+                });
+
+        }
+
+        private async void Inicializar()
+        {
+            // InitializeComponent must run first so LocalMap exists when it is used below.
+            InitializeComponent();
+            if (ad == null)
+            {
+                if (!DetalleTemblor.AdsInitialized)
+                {
+                    cancel = new CancellationTokenSource();
+                    Task.Run(LoadAdsAfterDelay);
+                }
+                else
+                {
+                    LoadAds();
+                }
+            }
+
+            // This only checks the permission and never requests it, so the user's position shows
+            // only when access was already granted.
+            var status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
+            if (status == PermissionStatus.Granted)
+            {
+                LocalMap.MyLocationEnabled = true;
+            }
+        }
+
+        private static global::Mapsui.Providers.Feature CrearFeatureTemblor(Temblor temblor)
+        {
+            var feature = new global::Mapsui.Providers.Feature
+            {
+                // FromLonLat takes longitude before latitude.
+                Geometry = SphericalMercator.FromLonLat(temblor.Location.lng, temblor.Location.lat),
+                Styles = new Mapsui.Styles.IStyle[]
+                {
+                    new global::Mapsui.Styles.SymbolStyle { SymbolScale = 0.85, Fill = new Mapsui.Styles.Brush(DetalleTemblor.ColorTemblor(temblor)), Outline = new Mapsui.Styles.Pen(new Mapsui.Styles.Color(140, 50, 100, 210), 1) },
+                    new global::Mapsui.Styles.LabelStyle { BackColor = new Mapsui.Styles.Brush { Color = global::Mapsui.Styles.Color.Transparent }, ForeColor = new Mapsui.Styles.Color(50, 50, 50, 255), LabelColumn = LabelColumn, Font = new Mapsui.Styles.Font { FontFamily = "Cambria", Size = 14 } }
+                }
+            };
+            // The LabelStyle above draws this value, read through LabelColumn.
+            feature[LabelColumn] = temblor.Magnitud.ToString();
+            feature["Temblor"] = temblor;
+            return feature;
+        }
+
+        private static global::Mapsui.Providers.Feature CrearFeatureComentario(Comentario comentario)
+        {
+            var feature = new global::Mapsui.Providers.Feature()
+            {
+                // Longitud and Latitud must both have values, or Value throws.
+                Geometry = SphericalMercator.FromLonLat(comentario.Longitud.Value, comentario.Latitud.Value),
+                Styles = new Mapsui.Styles.IStyle[]
+                {
+                    new global::Mapsui.Styles.SymbolStyle
+                    {
+                        SymbolScale = 0.85,
+                        SymbolType = Mapsui.Styles.SymbolType.Triangle,
+                        Fill = new Mapsui.Styles.Brush(DetalleTemblor.LoSentiTemblor(comentario)),
+                        Outline = new Mapsui.Styles.Pen(Mapsui.Styles.Color.Black, 1)
+                    }
+                }
+            };
+
+            feature["Comentario"] = comentario;
+            return feature;
+        }
+
+        /// <summary>
+        /// The comment rows are built by ComentarioTemplate, which looks its resources up in these
+        /// parents before the application's.
+        /// </summary>
+        private sealed partial class ComentarioTemplate
+        {
+            internal object[] parentValues;
         }
     }
 }

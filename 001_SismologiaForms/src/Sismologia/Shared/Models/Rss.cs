@@ -43,3 +43,18 @@ namespace Sismologia.Shared.Models
         public string Version { get; set; }
     }
 }
+
+namespace Sismologia.Shared.Models
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// The feed's channel; only its items are read.
+    /// </summary>
+    [XmlRoot(ElementName = "channel")]
+    public class Channel
+    {
+        [XmlElement(ElementName = "item")]
+        public List<Item> Item { get; set; }
+    }
+}

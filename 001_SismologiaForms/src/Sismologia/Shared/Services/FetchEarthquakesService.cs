@@ -115,7 +115,7 @@ namespace Sismologia.Shared.Services
                 // read.
                 cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
 
-                string url = "https://earthquake.usgs.gov/earthquakes/feed/v1.0/summary/2.5_week.geojson";
+                string url = Constants.UsgsUrl + "earthquakes/feed/v1.0/summary/2.5_week.geojson";
 
                 var response = await http.GetAsync(url, cancellationTokenSource.Token);
                 response.EnsureSuccessStatusCode();
@@ -185,7 +185,7 @@ namespace Sismologia.Shared.Services
 
                 DateTime now = DateTime.UtcNow;
 
-                string url = string.Format("http://www.sismologia.cl/sismicidad/catalogo/{0}/{1}/{2}.html", now.Year, now.ToString("MM"), now.ToString("yyyyMMdd"));
+                string url = string.Format(Constants.ChileUrl + "sismicidad/catalogo/{0}/{1}/{2}.html", now.Year, now.ToString("MM"), now.ToString("yyyyMMdd"));
 
                 var cancellationTokenSource = new CancellationTokenSource();
                 cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
@@ -292,7 +292,7 @@ namespace Sismologia.Shared.Services
 
             HttpClient http = new HttpClient();
 
-            string url = "http://www.ssn.unam.mx/rss/ultimos-sismos.xml";
+            string url = Constants.MexicoUrl + "rss/ultimos-sismos.xml";
 
             var cancellationTokenSource = new CancellationTokenSource();
             cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
@@ -399,11 +399,11 @@ namespace Sismologia.Shared.Services
             {
                 // The "u" format writes the time as given, without converting to UTC, so `last`
                 // should already be UTC.
-                url = "https://quakes-api.example/temblores/ultimosAntesDe/" + agency + "/" + last.Value.ToString("u") + "?minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
+                url = Constants.QuakesApiUrl + "temblores/ultimosAntesDe/" + agency + "/" + last.Value.ToString("u") + "?minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
             }
             else
             {
-                url = "https://quakes-api.example/temblores/ultimos/" + agency + "?minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
+                url = Constants.QuakesApiUrl + "temblores/ultimos/" + agency + "?minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
             }
 
             JsonSerializer serializer = new JsonSerializer();
@@ -488,11 +488,11 @@ namespace Sismologia.Shared.Services
 
             if (last.HasValue)
             {
-                url = "https://quakes-api.example/temblores/cercanosAntesDe?distancia=" + distancia.ToString(CultureInfo.InvariantCulture) + "&lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + lng.ToString(CultureInfo.InvariantCulture) + "&before=" + last.Value.ToString("u") + "&minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
+                url = Constants.QuakesApiUrl + "temblores/cercanosAntesDe?distancia=" + distancia.ToString(CultureInfo.InvariantCulture) + "&lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + lng.ToString(CultureInfo.InvariantCulture) + "&before=" + last.Value.ToString("u") + "&minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
             }
             else
             {
-                url = "https://quakes-api.example/temblores/cercanos?distancia=" + distancia.ToString(CultureInfo.InvariantCulture) + "&lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + lng.ToString(CultureInfo.InvariantCulture) + "&minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
+                url = Constants.QuakesApiUrl + "temblores/cercanos?distancia=" + distancia.ToString(CultureInfo.InvariantCulture) + "&lat=" + lat.ToString(CultureInfo.InvariantCulture) + "&lng=" + lng.ToString(CultureInfo.InvariantCulture) + "&minGrados=" + minGrados.ToString(CultureInfo.InvariantCulture) + "&comentarios=false";
             }
 
             JsonSerializer serializer = new JsonSerializer();

@@ -1,0 +1,7 @@
+namespace Sismologia.Forms.Interfaces
+{
+    public interface IResourceService
+    {
+        string this[string t] { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Sismologia.Forms.Interfaces
+{
+    public interface IReviewService
+    {
+        Task AskForReview();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sismologia.Forms.Interfaces
+{
+    public interface IShareService
+    {
+        void ShareTextUrl(string titulo, string texto, string url);
+    }
+}
