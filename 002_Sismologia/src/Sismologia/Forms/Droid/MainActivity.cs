@@ -43,6 +43,7 @@ namespace Sismologia.Forms.Droid
       // Forms must be initialised before App is constructed and before LoadApplication.
       global::Xamarin.Essentials.Platform.Init(this, bundle);
       global::Xamarin.Forms.Forms.Init(this, bundle);
+      new global::Xamarin.CommunityToolkit.Initializer.XCTInitCaller().CallInit();
       CardsViewRenderer.Preserve();
 
       app = new App(new AndroidInitializer());
@@ -147,7 +148,7 @@ namespace Sismologia.Forms.Droid
         // checked, never passed on.
         if (string.IsNullOrEmpty(suscripcionId) || String.IsNullOrEmpty(temblorId)) return;
 
-        var app = Application.Current as App;
+        var app = Xamarin.Forms.Application.Current as App;
         if (app.IsInitialized)
         {
           MessagingCenter.Send<App, string>(app, "VerTemblor", temblorId);
@@ -203,7 +204,7 @@ namespace Sismologia.Forms.Droid
         // With temblorId "123" and the "felt it" action this gives {"tid":"123","losenti":true}.
         var verTemblorJson = JsonConvert.SerializeObject(verTemblor);
 
-        var app = Application.Current as App;
+        var app = Xamarin.Forms.Application.Current as App;
         if (app.IsInitialized)
         {
           MessagingCenter.Send<App, string>(app, "VerTemblorJson", verTemblorJson);

@@ -10,7 +10,9 @@ using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
 using Context = Android.Content.Context;
 
-namespace Sismologia.Forms.Android.Renderers
+[assembly: ExportRenderer(typeof(AdControlView), typeof(Sismologia.Forms.Droid.Renderers.AdViewRenderer))]
+
+namespace Sismologia.Forms.Droid.Renderers
 {
     /// <summary>
     /// Renders the shared AdControlView as a Google Mobile Ads banner, sizing both the native view

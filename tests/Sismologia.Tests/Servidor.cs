@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sismologia.Tests
+{
+    /// <summary>
+    /// The backend stand-in (stubs/SismologiaApi) on 127.0.0.1 with the tests' own quakes,
+    /// started once before any test and pointed at through SISMOLOGIA_URL.
+    /// </summary>
+    public static class Servidor
+    {
+        public static string Url { get; private set; }
+
+        public static string Raiz { get; } = BuscarRaiz();
+
+        private static Process _proceso;
+
+        [ModuleInitializer]
+        internal static void Iniciar()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var puerto = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = $"http://127.0.0.1:{puerto}/";
+
+            var dll = Path.Combine(Raiz, "stubs", "SismologiaApi", "bin", Configuracion(), "net10.0", "SismologiaApi.dll");
+            var datos = Path.Combine(Raiz, "tests", "data", "quakes.json");
+            var inicio = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var a in new[] { dll, "--urls", Url.TrimEnd('/'), "--data", datos })
+                inicio.ArgumentList.Add(a);
+            _proceso = Process.Start(inicio);
+            _proceso.OutputDataReceived += (s, e) => { };
+            _proceso.BeginOutputReadLine();
+            _proceso.BeginErrorReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _proceso.Kill(); } catch { } };
+
+            using var http = new HttpClient();
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    http.GetStringAsync(Url + "temblores/ultimos/USGS").Wait();
+                    break;
+                }
+                catch (AggregateException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+
+            Environment.SetEnvironmentVariable("SISMOLOGIA_URL", Url);
+            Environment.SetEnvironmentVariable("SISMOLOGIA_DATA", NuevaCarpeta());
+        }
+
+        /// <summary>
+        /// A fresh app data folder, so the app starts as on a new phone.
+        /// </summary>
+        public static string NuevaCarpeta()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "sismologia-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        private static string Configuracion() =>
+            Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)));
+
+        private static string BuscarRaiz()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "Sismologia.sln")))
+                dir = dir.Parent;
+            return dir.FullName;
+        }
+    }
+}
