@@ -112,7 +112,8 @@ namespace Xamarin.Forms.Platform.Android
                     idle = thread != null && !busy && queue.Count == 0 && timers.TrueForAll(t => t.due > horizon) && idleSeen == executed;
                     count = executed;
                 }
-                if (!idle || count != lastCount) { since = idle ? DateTime.UtcNow : DateTime.MaxValue; lastCount = count; }
+                if (!idle) since = DateTime.MaxValue;
+                else if (since == DateTime.MaxValue || count != lastCount) { since = DateTime.UtcNow; lastCount = count; }
                 else if (DateTime.UtcNow - since >= window) return true;
                 Thread.Sleep(10);
             }

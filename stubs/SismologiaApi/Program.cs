@@ -27,6 +27,8 @@ if (!File.Exists(dataPath))
 var store = new Store(dataPath);
 var agencies = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) { ["USGS"] = 0, ["SCL"] = 1, ["MSSN"] = 2 };
 string[] schemes = { "Facebook", "Google", "Microsoft", "Twitter", "Apple" };
+// Quake lists come in pages of this size (--pagina), as the real API pages its answers.
+var pageSize = int.TryParse(builder.Configuration["pagina"], out var pg) && pg > 0 ? pg : 10;
 
 var app = builder.Build();
 app.Use(async (ctx, next) =>
@@ -59,7 +61,7 @@ IResult Quakes(HttpRequest r, string agency, string before, bool near)
     var skip = (int)Math.Max(0, Num(r, "skip") ?? 0);
     var comentarios = !bool.TryParse(r.Query["comentarios"], out var withC) || withC;
     return Ok(store.Query(q => (ag == null || q.Agencia == ag) && q.Magnitud >= min && (bf == null || q.Updated < bf)
-        && (!near || Km(lat.Value, lng.Value, q.Latitud, q.Longitud) <= dist), skip, comentarios));
+        && (!near || Km(lat.Value, lng.Value, q.Latitud, q.Longitud) <= dist), skip, comentarios, pageSize));
 }
 
 app.MapGet("/temblores/ultimos/{agency}", (string agency, HttpRequest r) => Quakes(r, agency, null, false));

@@ -103,9 +103,10 @@ public class Store
     public int Count => quakes.Count;
 
     /// <summary>Filtered quakes, newest first, after skipping the first <paramref name="skip"/>.</summary>
-    public List<Temblor> Query(Func<Temblor, bool> filter, int skip, bool withComments)
+    /// <summary>Newest first; a page holds at most <paramref name="take"/> quakes.</summary>
+    public List<Temblor> Query(Func<Temblor, bool> filter, int skip, bool withComments, int take = int.MaxValue)
     {
-        lock (gate) return quakes.Where(filter).Skip(skip).Select(q => View(q, withComments)).ToList();
+        lock (gate) return quakes.Where(filter).Skip(skip).Take(take).Select(q => View(q, withComments)).ToList();
     }
 
     public Temblor Find(string id)
@@ -126,7 +127,8 @@ public class Store
     public string AddComment(Comentario c)
     {
         if (string.IsNullOrEmpty(c.TemblorId)) return "falta temblorId";
-        if (string.IsNullOrWhiteSpace(c.ComentarioTexto) && string.IsNullOrEmpty(c.SuscripcionId))
+        // A signed-in user's comment needs its text; an anonymous report needs its subscription.
+        if (string.IsNullOrWhiteSpace(c.ComentarioTexto) && (c.UserId != null || string.IsNullOrEmpty(c.SuscripcionId)))
             return "falta comentarioTexto o suscripcionId";
         lock (gate)
         {

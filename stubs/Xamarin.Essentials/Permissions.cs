@@ -16,9 +16,10 @@ namespace Xamarin.Essentials
         public PermissionException(string message) : base(message) { }
     }
 
+    /// <summary>Answers are kept with the preferences, as a phone keeps a granted permission.</summary>
     public static class Permissions
     {
-        static readonly Dictionary<Type, PermissionStatus> _status = new Dictionary<Type, PermissionStatus>();
+        static string Key(Type permission) => "Permissions." + permission.Name;
 
         public abstract class BasePermission { }
 
@@ -27,14 +28,14 @@ namespace Xamarin.Essentials
         /// <summary>Unknown until requested.</summary>
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
         {
-            lock (_status) return Task.FromResult(_status.TryGetValue(typeof(TPermission), out var s) ? s : PermissionStatus.Unknown);
+            return Task.FromResult(Enum.TryParse(Preferences.Get(Key(typeof(TPermission)), ""), out PermissionStatus s) ? s : PermissionStatus.Unknown);
         }
 
         public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new()
         {
             var s = string.Equals(Environment.GetEnvironmentVariable("SISMOLOGIA_PERMISSIONS"), "denied", StringComparison.OrdinalIgnoreCase)
                 ? PermissionStatus.Denied : PermissionStatus.Granted;
-            lock (_status) _status[typeof(TPermission)] = s;
+            Preferences.Set(Key(typeof(TPermission)), s.ToString());
             Console.WriteLine($"[Permissions] {typeof(TPermission).Name} requested: {s}");
             return Task.FromResult(s);
         }

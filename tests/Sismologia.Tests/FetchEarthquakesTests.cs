@@ -20,7 +20,7 @@ namespace Sismologia.Tests
         public async Task FetchAPI_ListsAnAgencyNewestFirstAboveTheMagnitudeAndPagesWithLast()
         {
             var lista = await _fetch.FetchAPI("USGS", true, null, 3);
-            Assert.Equal(new[] { "USGS-us1000001", "USGS-us1000003", "USGS-us1000004" }, lista.Select(t => t.Id));
+            Assert.Equal(new[] { "USGS-us1000001", "USGS-us1000003" }, lista.Select(t => t.Id));
             Assert.True(lista[0].CantidadComentarios >= 2);
             Assert.Equal(new Uri("https://earthquake.usgs.gov/earthquakes/eventpage/us1000001"), lista[0].Web);
 
@@ -35,7 +35,7 @@ namespace Sismologia.Tests
         public async Task FetchNearbyAPI_KeepsQuakesWithinTheDistance()
         {
             var cerca = await _fetch.FetchNearbyAPI(100, -33.45, -70.66, true, null, 0);
-            Assert.Equal(new[] { "USGS-us1000001", "SCL--sismicidad-informes-2026-12-500001.html", "USGS-us1000002" }, cerca.Select(t => t.Id));
+            Assert.Equal(new[] { "USGS-us1000001", "SCL--sismicidad-informes-2026-12-500001.html" }, cerca.Select(t => t.Id));
 
             var masAntiguos = await _fetch.FetchNearbyAPI(100, -33.45, -70.66, true, cerca[1].Updated.ToUniversalTime(), 0);
             Assert.Equal(new[] { "USGS-us1000002" }, masAntiguos.Select(t => t.Id));

@@ -36,7 +36,7 @@ namespace Sismologia.Tests
             var dll = Path.Combine(Raiz, "stubs", "SismologiaApi", "bin", Configuracion(), "net10.0", "SismologiaApi.dll");
             var datos = Path.Combine(Raiz, "tests", "data", "quakes.json");
             var inicio = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var a in new[] { dll, "--urls", Url.TrimEnd('/'), "--data", datos })
+            foreach (var a in new[] { dll, "--urls", Url.TrimEnd('/'), "--data", datos, "--pagina", "2" })
                 inicio.ArgumentList.Add(a);
             _proceso = Process.Start(inicio);
             _proceso.OutputDataReceived += (s, e) => { };

@@ -37,12 +37,12 @@ namespace Sismologia.Forms.Models
             TabTitle = titulo;
             TabIcon = icono;
             RefrescarCommand = new TaskLoaderCommand<object>(Cargar);
-            // The selection lives on the page's view model, so its changes are passed on to the
-            // card that binds it here.
+            // Each card keeps its own selection and hands it to the page's view model; when that
+            // one is cleared after opening a quake, the card's selection is cleared too.
             parent.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == nameof(MainPageViewModel.TemblorSeleccionado))
-                    RaisePropertyChanged(nameof(TemblorSeleccionado));
+                if (e.PropertyName == nameof(MainPageViewModel.TemblorSeleccionado) && parent.TemblorSeleccionado == null)
+                    TemblorSeleccionado = null;
             };
         }
 
@@ -54,10 +54,16 @@ namespace Sismologia.Forms.Models
 
         public TaskLoaderCommand<object> RefrescarCommand { get; }
 
+        private Temblor _temblorSeleccionado;
+
         public Temblor TemblorSeleccionado
         {
-            get => _parent.TemblorSeleccionado;
-            set => _parent.TemblorSeleccionado = value;
+            get => _temblorSeleccionado;
+            set
+            {
+                if (SetProperty(ref _temblorSeleccionado, value))
+                    _parent.TemblorSeleccionado = value;
+            }
         }
 
         public ICommand MostrarTemblor => _parent.MostrarTemblor;
