@@ -170,27 +170,66 @@ namespace Prism.Navigation
                 var nav = from as NavigationPage ?? StackEntry(from).Item1;
                 var modals = app.MainPage.Navigation.ModalStack;
                 Page removed, revealed;
-                if (nav != null && nav.Navigation.NavigationStack.Count > 1)
+                s_byService++;
+                try
                 {
-                    removed = nav.CurrentPage;
-                    await nav.PopAsync(false);
-                    revealed = nav.CurrentPage;
+                    if (nav != null && nav.Navigation.NavigationStack.Count > 1)
+                    {
+                        removed = nav.CurrentPage;
+                        await nav.PopAsync(false);
+                        revealed = nav.CurrentPage;
+                    }
+                    else if (modals.Count > 0 && modals[modals.Count - 1] == TreeRoot(from))
+                    {
+                        removed = await app.MainPage.Navigation.PopModalAsync(false);
+                        modals = app.MainPage.Navigation.ModalStack;
+                        revealed = modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage;
+                    }
+                    else return new NavigationResult(false, new NavigationException("There is no page to go back to.", from));
                 }
-                else if (modals.Count > 0 && modals[modals.Count - 1] == TreeRoot(from))
-                {
-                    removed = await app.MainPage.Navigation.PopModalAsync(false);
-                    modals = app.MainPage.Navigation.ModalStack;
-                    revealed = modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage;
-                }
-                else return new NavigationResult(false, new NavigationException("There is no page to go back to.", from));
+                finally { s_byService--; }
 
-                var p = new NavigationParameters(parameters, NavigationMode.Back);
-                foreach (var t in Targets(Chain(removed))) (t as INavigationAware)?.OnNavigatedFrom(p);
-                foreach (var t in Targets(Chain(revealed))) (t as INavigationAware)?.OnNavigatedTo(p);
-                foreach (var t in Targets(AllPages(removed))) (t as IDestructible)?.Destroy();
+                Back(removed, revealed, new NavigationParameters(parameters, NavigationMode.Back));
                 return new NavigationResult(true, null);
             }
             catch (Exception ex) { return new NavigationResult(false, ex); }
+        }
+
+        static void Back(Page removed, Page revealed, NavigationParameters p)
+        {
+            foreach (var t in Targets(Chain(removed))) (t as INavigationAware)?.OnNavigatedFrom(p);
+            foreach (var t in Targets(Chain(revealed))) (t as INavigationAware)?.OnNavigatedTo(p);
+            foreach (var t in Targets(AllPages(removed))) (t as IDestructible)?.Destroy();
+        }
+
+        // Pops made by this service; any other pop is the system's back button.
+        static int s_byService;
+        static readonly ConditionalWeakTable<object, object> s_watched = new();
+
+        /// <summary>
+        /// The back button pops pages without this service: the hooks then run as for GoBackAsync.
+        /// </summary>
+        static void Watch(Application app, Page page)
+        {
+            if (!s_watched.TryGetValue(app, out _))
+            {
+                s_watched.Add(app, null);
+                app.ModalPopped += (s, e) =>
+                {
+                    if (s_byService > 0) return;
+                    var modals = app.MainPage.Navigation.ModalStack;
+                    Back(e.Modal, modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage, new NavigationParameters(null, NavigationMode.Back));
+                };
+            }
+            foreach (var nav in AllPages(page).OfType<NavigationPage>())
+            {
+                if (s_watched.TryGetValue(nav, out _)) continue;
+                s_watched.Add(nav, null);
+                nav.Popped += (s, e) =>
+                {
+                    if (s_byService == 0) Back(e.Page, nav.CurrentPage, new NavigationParameters(null, NavigationMode.Back));
+                };
+            }
         }
 
         async Task Navigate(string uri, NavigationParameters parameters)
@@ -207,6 +246,9 @@ namespace Prism.Navigation
             var removed = new List<Page>();
             Page replace = null;
 
+            s_byService++;
+            try
+            {
             foreach (var segment in segments)
             {
                 if (segment == "..")
@@ -234,6 +276,9 @@ namespace Prism.Navigation
                 from = page;
             }
             if (replace != null) throw new NavigationException($"'{uri}' names no page after '..'.");
+            }
+            finally { s_byService--; }
+            foreach (var page in created) Watch(app, page);
 
             if (previous != null) foreach (var t in Targets(Chain(previous))) (t as INavigationAware)?.OnNavigatedFrom(parameters);
             foreach (var t in Targets(created.Concat(Chain(created[created.Count - 1]))))

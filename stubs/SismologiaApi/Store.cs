@@ -128,7 +128,7 @@ public class Store
     {
         if (string.IsNullOrEmpty(c.TemblorId)) return "falta temblorId";
         // A signed-in user's comment needs its text; an anonymous report needs its subscription.
-        if (string.IsNullOrWhiteSpace(c.ComentarioTexto) && (c.UserId != null || string.IsNullOrEmpty(c.SuscripcionId)))
+        if (string.IsNullOrWhiteSpace(c.ComentarioTexto) && (c.UserName != null || string.IsNullOrEmpty(c.SuscripcionId)))
             return "falta comentarioTexto o suscripcionId";
         lock (gate)
         {

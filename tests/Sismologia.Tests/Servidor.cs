@@ -22,6 +22,11 @@ namespace Sismologia.Tests
 
         public static string Raiz { get; } = BuscarRaiz();
 
+        /// <summary>
+        /// The requests the server logged, one line each ("POST /path?query -> 200").
+        /// </summary>
+        public static System.Collections.Concurrent.ConcurrentQueue<string> Registro { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
         private static Process _proceso;
 
         [ModuleInitializer]
@@ -35,11 +40,12 @@ namespace Sismologia.Tests
 
             var dll = Path.Combine(Raiz, "stubs", "SismologiaApi", "bin", Configuracion(), "net10.0", "SismologiaApi.dll");
             var datos = Path.Combine(Raiz, "tests", "data", "quakes.json");
+            Environment.SetEnvironmentVariable("LANG", "es_CL.UTF-8");
             var inicio = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (var a in new[] { dll, "--urls", Url.TrimEnd('/'), "--data", datos, "--pagina", "2" })
                 inicio.ArgumentList.Add(a);
             _proceso = Process.Start(inicio);
-            _proceso.OutputDataReceived += (s, e) => { };
+            _proceso.OutputDataReceived += (s, e) => { if (e.Data != null) Registro.Enqueue(e.Data); };
             _proceso.BeginOutputReadLine();
             _proceso.BeginErrorReadLine();
             AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _proceso.Kill(); } catch { } };
