@@ -153,10 +153,11 @@ namespace Sismologia.Tests
         }
 
         [Fact]
-        public void HarmlessMistakes_ARowWithoutIdIsIgnored_AndDeniedLocationExplainsTheNearbyList()
+        public void HarmlessMistakes_ARowWithoutIdIsAnAdThatOpensNothing_AndDeniedLocationExplainsTheNearbyList()
         {
             var t = Telefono.Usar(Telefono.Iniciado(), "tap mexico", "more", "tap 2");
-            Assert.Contains("Sismo sin identificador", t.Tras("more"));
+            Assert.Contains("[2] ", t.Tras("more"));
+            Assert.DoesNotContain("Sismo sin identificador", t.Tras("more"));
             Assert.Contains("== MainPage: Sismología ==", t.Tras("tap 2"));
 
             var denegado = new Dictionary<string, string> { ["SISMOLOGIA_PERMISSIONS"] = "denied" };
