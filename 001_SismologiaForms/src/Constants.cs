@@ -10,7 +10,7 @@ namespace Sismologia.Forms
     {
         public static readonly TimeSpan HttpTimeout = TimeSpan.FromSeconds(20);
 
-        private static readonly string Servidor = Environment.GetEnvironmentVariable("SISMOLOGIA_URL")?.TrimEnd('/') + "/";
+        private static string Servidor => Environment.GetEnvironmentVariable("SISMOLOGIA_URL")?.TrimEnd('/') + "/";
 
         private static string Url(string porDefecto) => Servidor != "/" ? Servidor : porDefecto;
 

@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Sismologia.Forms.Services;
 using Sismologia.Shared.Models;
@@ -74,6 +77,48 @@ namespace Sismologia.Tests
             var m = mexico.Single(q => q.Id == "MSSN-2026-12-13-01-15-00");
             Assert.Equal(("M 4.8 - 25 km al SUR de Pueblo Test, GRO", 12f), (m.Title, m.Profundidad));
             Assert.Equal(new DateTime(2026, 12, 13, 7, 15, 0), m.Updated);
+        }
+
+        [Fact]
+        public async Task Feeds_ABadMagnitudeReadsAsZero_AndAMissingFeedIsNullOrAnError()
+        {
+            var puerto = new TcpListener(IPAddress.Loopback, 0);
+            puerto.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)puerto.LocalEndpoint).Port}/";
+            puerto.Stop();
+            using var sitio = new HttpListener();
+            sitio.Prefixes.Add(url);
+            sitio.Start();
+            _ = Task.Run(async () =>
+            {
+                while (sitio.IsListening)
+                {
+                    var ctx = await sitio.GetContextAsync();
+                    if (ctx.Request.Url.AbsolutePath.StartsWith("/sismicidad/"))
+                    {
+                        var html = Encoding.UTF8.GetBytes("<tr><td><a href=\"/informes/1.html\">2026-12-13 10:00:00</a><br>Lugar</td>" +
+                            "<td>2026-12-13 10:00:00</td><td>-33.4<br>-70.6</td><td>35 km</td><td class=\"magnitud\">3.2</td></tr>");
+                        ctx.Response.OutputStream.Write(html);
+                    }
+                    else
+                        ctx.Response.StatusCode = 404;
+                    ctx.Response.Close();
+                }
+            });
+
+            var servidor = Environment.GetEnvironmentVariable("SISMOLOGIA_URL");
+            Environment.SetEnvironmentVariable("SISMOLOGIA_URL", url);
+            try
+            {
+                var sinEscala = Assert.Single(await _fetch.Fetch("Chile", true));
+                Assert.Equal(("SCL--informes-1.html", 0f, 35f), (sinEscala.Id, sinEscala.Magnitud, sinEscala.Profundidad));
+                Assert.Null(await _fetch.Fetch("USGS", true));
+                await Assert.ThrowsAsync<HttpRequestException>(() => _fetch.Fetch("Mexico", true));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SISMOLOGIA_URL", servidor);
+            }
         }
 
         [Fact]
