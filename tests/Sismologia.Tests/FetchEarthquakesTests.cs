@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Sismologia.Forms.Services;
@@ -82,10 +81,7 @@ namespace Sismologia.Tests
         [Fact]
         public async Task Feeds_ABadMagnitudeReadsAsZero_AndAMissingFeedIsNullOrAnError()
         {
-            var puerto = new TcpListener(IPAddress.Loopback, 0);
-            puerto.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)puerto.LocalEndpoint).Port}/";
-            puerto.Stop();
+            var url = Servidor.UrlLibre();
             using var sitio = new HttpListener();
             sitio.Prefixes.Add(url);
             sitio.Start();

@@ -32,13 +32,9 @@ namespace Sismologia.Tests
         [ModuleInitializer]
         internal static void Iniciar()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var puerto = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Url = $"http://127.0.0.1:{puerto}/";
+            Url = UrlLibre();
 
-            var dll = Path.Combine(Raiz, "stubs", "SismologiaApi", "bin", Configuracion(), "net10.0", "SismologiaApi.dll");
+            var dll = Programa("SismologiaApi");
             var datos = Path.Combine(Raiz, "tests", "data", "quakes.json");
             Environment.SetEnvironmentVariable("LANG", "es_CL.UTF-8");
             var inicio = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
@@ -78,8 +74,24 @@ namespace Sismologia.Tests
             return dir;
         }
 
-        private static string Configuracion() =>
-            Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)));
+        /// <summary>
+        /// An address on 127.0.0.1 with a port nothing listens on.
+        /// </summary>
+        public static string UrlLibre()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var puerto = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return $"http://127.0.0.1:{puerto}/";
+        }
+
+        /// <summary>
+        /// The built program of a stubs/ project, in the tests' own configuration.
+        /// </summary>
+        public static string Programa(string proyecto) =>
+            Path.Combine(Raiz, "stubs", proyecto, "bin",
+                Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar))), "net10.0", proyecto + ".dll");
 
         private static string BuscarRaiz()
         {

@@ -37,8 +37,7 @@ namespace Sismologia.Tests
 
         public static string Usar(string datos, IDictionary<string, string> entorno, params string[] ordenes)
         {
-            var dll = Path.Combine(Servidor.Raiz, "stubs", "Android.Host", "bin",
-                Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar))), "net10.0", "Android.Host.dll");
+            var dll = Servidor.Programa("Android.Host");
             var inicio = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,7 +21,6 @@ namespace Sismologia.Forms.Models
     {
         private readonly MainPageViewModel _parent;
         private readonly string _fuente;
-        private readonly IAdsService _adsService;
         private readonly IPreferenciasService _preferencias;
         private readonly ITembloresService _temblores;
         private readonly ILocationService _location;
@@ -30,7 +30,6 @@ namespace Sismologia.Forms.Models
         {
             _parent = parent;
             _fuente = fuente;
-            _adsService = adsService;
             _preferencias = preferencias;
             _temblores = temblores;
             _location = location;
@@ -88,7 +87,7 @@ namespace Sismologia.Forms.Models
                 Items.Add(temblor);
         }
 
-        private async Task<System.Collections.Generic.List<Temblor>> CargarCercanos(int minGrados, DateTime? last)
+        private async Task<List<Temblor>> CargarCercanos(int minGrados, DateTime? last)
         {
             LatLng posicion = null;
             if (_preferencias.ObtieneEstadoUbicacion())
