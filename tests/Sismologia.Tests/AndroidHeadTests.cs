@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
 using Azure;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation;
 using Sismologia.Forms;
@@ -11,6 +12,8 @@ using Sismologia.Forms.APIClient;
 using Sismologia.Forms.Controls;
 using Sismologia.Forms.Droid;
 using Sismologia.Forms.Droid.Renderers;
+using Sismologia.Forms.Interfaces;
+using Sismologia.Forms.Services;
 using Sismologia.Forms.ViewModels;
 using Sismologia.Forms.Views;
 using Xamarin.Forms;
@@ -102,6 +105,28 @@ namespace Sismologia.Tests
             Thread.Sleep(1000);
             MainLoop.WaitUntilIdle();
             Assert.Same(antes, HeadlessPlatform.CurrentPage);
+        }
+
+        [Fact]
+        public void PushRegistration_GoesOnAfterAFailedToken()
+        {
+            var push = new PushSinConexion();
+            var actualizador = new PushTokenUpdaterService(push, App.Container.Resolve<IPreferenciasService>(), App.Container.Resolve<ILocationService>(),
+                App.Container.Resolve<IEventAggregator>(), App.Container.Resolve<SismologiaAPIClient>());
+            actualizador.UpdateToken();
+            actualizador.UpdateToken();
+            for (var i = 0; i < 50 && !Servidor.Registro.Any(l => l.Contains("token=t-reintento")); i++)
+                Thread.Sleep(100);
+            Assert.Equal(2, push.Llamadas);
+            Assert.Contains(Servidor.Registro, l => l.Contains("suscripciones/register") && l.Contains("token=t-reintento"));
+        }
+
+        private class PushSinConexion : IPushService
+        {
+            public int Llamadas;
+            public Task<string> GetToken() => ++Llamadas == 1 ? throw new InvalidOperationException("sin conexión") : Task.FromResult("t-reintento");
+            public int GetPlatformId() => 9;
+            public Task RegisterForPushNotifications() => Task.CompletedTask;
         }
 
         [Fact]

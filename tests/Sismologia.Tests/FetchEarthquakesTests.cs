@@ -37,7 +37,8 @@ namespace Sismologia.Tests
         public async Task FetchNearbyAPI_KeepsQuakesWithinTheDistance()
         {
             var cerca = await _fetch.FetchNearbyAPI(100, -33.45, -70.66, true, null, 0);
-            Assert.Equal(new[] { "USGS-us1000001", "SCL--sismicidad-informes-2026-12-500001.html" }, cerca.Select(t => t.Id));
+            Assert.Equal(new[] { ("USGS-us1000001", Earthquake.DbAgency.USGS), ("SCL--sismicidad-informes-2026-12-500001.html", Earthquake.DbAgency.Chile) },
+                cerca.Select(t => (t.Id, t.Agencia)));
 
             var masAntiguos = await _fetch.FetchNearbyAPI(100, -33.45, -70.66, true, cerca[1].Updated.ToUniversalTime(), 0);
             Assert.Equal(new[] { "USGS-us1000002" }, masAntiguos.Select(t => t.Id));
@@ -75,7 +76,7 @@ namespace Sismologia.Tests
             var mexico = await _fetch.Fetch(FetchEarthquakesService.AgencyMexico, true);
             var m = mexico.Single(q => q.Id == "MSSN-2026-12-13-01-15-00");
             Assert.Equal(("M 4.8 - 25 km al SUR de Pueblo Test, GRO", 12f), (m.Title, m.Profundidad));
-            Assert.Equal(new DateTime(2026, 12, 13, 7, 15, 0), m.Updated);
+            Assert.Equal((new DateTime(2026, 12, 13, 7, 15, 0), t.Updated.Kind), (m.Updated.ToUniversalTime(), m.Updated.Kind));
         }
 
         [Fact]

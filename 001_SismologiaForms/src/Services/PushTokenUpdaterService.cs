@@ -60,7 +60,6 @@ namespace Sismologia.Forms.Services
             // An empty Id on the first run lets the server create a subscription; later runs reuse
             // the stored one.
             var suscId = Preferences.Get("SuscripcionId", string.Empty);
-            var token = await _pushService.GetToken();
             var plat = _pushService.GetPlatformId();
             Location loc = null;
 
@@ -82,10 +81,11 @@ namespace Sismologia.Forms.Services
             {
             }
 
-            // Registration errors are swallowed, so a failed attempt keeps the previous
+            // Token and registration errors are swallowed, so a failed attempt keeps the previous
             // SuscripcionId and the next UpdateToken tries again.
             try
             {
+                var token = await _pushService.GetToken();
                 var resp = await _api.RegisterAsync(
                         suscId,
                         plat,

@@ -171,6 +171,7 @@ namespace Sismologia.Forms.ViewModels
                             {
                                 var u = e.Key;
                                 var ex = e.Value;
+                                _logger.Error("MostrarTemblor: {0}: {1}", u, ex);
                             }
                         }
                         if (resultado.Exception is Prism.Navigation.NavigationException navex)
@@ -183,6 +184,7 @@ namespace Sismologia.Forms.ViewModels
                                     {
                                         var u = e.Key;
                                         var ex2 = e.Value;
+                                        _logger.Error("MostrarTemblor: {0}: {1}", u, ex2);
                                     }
                                 }
                             }

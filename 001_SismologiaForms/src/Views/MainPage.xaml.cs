@@ -52,10 +52,11 @@ namespace Sismologia.Forms.Views
                             await Task.Delay(2000, cancel.Token);
 
                             // Adding to Container touches the view tree, so LoadAds must run on
-                            // the UI thread, not the pool thread.
+                            // the UI thread, not the pool thread. A second appearance within the
+                            // delay has its own wait, so only the first to finish adds the banner.
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                LoadAds();
+                                if (ad == null) LoadAds();
                             });
                         });
                 }

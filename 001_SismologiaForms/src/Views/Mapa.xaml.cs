@@ -125,10 +125,10 @@ namespace Sismologia.Forms.Views
                         await Task.Delay(2000, cancel.Token); // Magic number wait for the banner being well layouted
 
                         // Adding the view to Container has to happen on the UI thread, not on the
-                        // pool thread that Task.Run uses.
+                        // pool thread that Task.Run uses. Only the first wait to finish adds it.
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            LoadAds();
+                            if (ad is null) LoadAds();
                         });
                     });
                 }

@@ -108,16 +108,16 @@ namespace Sismologia.Shared.Services
                         System.Net.DecompressionMethods.Deflate;
                 }
 
-                var http = new HttpClient(handler);
+                using var http = new HttpClient(handler);
 
-                var cancellationTokenSource = new CancellationTokenSource();
+                using var cancellationTokenSource = new CancellationTokenSource();
                 // Cancels after 10000 ms. This token covers the request but not the later body
                 // read.
                 cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
 
                 string url = Constants.UsgsUrl + "earthquakes/feed/v1.0/summary/2.5_week.geojson";
 
-                var response = await http.GetAsync(url, cancellationTokenSource.Token);
+                using var response = await http.GetAsync(url, cancellationTokenSource.Token);
                 response.EnsureSuccessStatusCode();
 
                 string json = await response.Content.ReadAsStringAsync();
@@ -181,16 +181,16 @@ namespace Sismologia.Shared.Services
                         System.Net.DecompressionMethods.Deflate;
                 }
 
-                var http = new HttpClient(handler);
+                using var http = new HttpClient(handler);
 
                 DateTime now = DateTime.UtcNow;
 
                 string url = string.Format(Constants.ChileUrl + "sismicidad/catalogo/{0}/{1}/{2}.html", now.Year, now.ToString("MM"), now.ToString("yyyyMMdd"));
 
-                var cancellationTokenSource = new CancellationTokenSource();
+                using var cancellationTokenSource = new CancellationTokenSource();
                 cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
 
-                var response = await http.GetAsync(url, cancellationTokenSource.Token);
+                using var response = await http.GetAsync(url, cancellationTokenSource.Token);
                 response.EnsureSuccessStatusCode();
 
                 html = await response.Content.ReadAsStringAsync();
@@ -283,21 +283,21 @@ namespace Sismologia.Shared.Services
 
             if (tzMexico == null)
             {
-                // This Windows-style zone id has to exist on the device. If it doesn't, the lookup
-                // throws to the caller before any request.
-                tzMexico = TimeZoneInfo.FindSystemTimeZoneById("Central Standard Time (Mexico)");
+                // The IANA zone id is the one that mobile devices know. If it doesn't exist, the
+                // lookup throws to the caller before any request.
+                tzMexico = TimeZoneInfo.FindSystemTimeZoneById("America/Mexico_City");
             }
 
             List<Earthquake> temblores = new List<Earthquake>();
 
-            HttpClient http = new HttpClient();
+            using HttpClient http = new HttpClient();
 
             string url = Constants.MexicoUrl + "rss/ultimos-sismos.xml";
 
-            var cancellationTokenSource = new CancellationTokenSource();
+            using var cancellationTokenSource = new CancellationTokenSource();
             cancellationTokenSource.CancelAfter(DEFAULT_TIMEOUT);
 
-            var response = await http.GetAsync(url, cancellationTokenSource.Token);
+            using var response = await http.GetAsync(url, cancellationTokenSource.Token);
             response.EnsureSuccessStatusCode();
 
             string xml = await response.Content.ReadAsStringAsync();
@@ -311,39 +311,47 @@ namespace Sismologia.Shared.Services
                 {
                     Earthquake quake = new Earthquake();
 
-                    // The description carries the local date, time and depth. If it doesn't match,
-                    // the groups are empty, and the depth parse below throws, which ends the whole
-                    // loop.
-                    Match mdesc = Regex.Match(item.Description, "<p>Fecha:([0-9-]*) ([0-9:]*) [^<]*<br/>[^<]*<br/>Profundidad: ([0-9.]*)[^<]*</p>");
-
-                    DateTime utime;
-                    if (DateTime.TryParse(mdesc.Groups[1].Value + " " + mdesc.Groups[2].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out utime))
+                    try
                     {
-                        // The feed times are Mexico local time. Converting to UTC keeps them
-                        // comparable with the other sources.
-                        utime = TimeZoneInfo.ConvertTimeToUtc(utime, tzMexico);
-                        quake.Updated = utime;
+                        // The description carries the local date, time and depth. If it doesn't
+                        // match, the groups are empty, and the depth parse below throws, which
+                        // drops only this item.
+                        Match mdesc = Regex.Match(item.Description, "<p>Fecha:([0-9-]*) ([0-9:]*) [^<]*<br/>[^<]*<br/>Profundidad: ([0-9.]*)[^<]*</p>");
+
+                        DateTime utime;
+                        if (DateTime.TryParse(mdesc.Groups[1].Value + " " + mdesc.Groups[2].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out utime))
+                        {
+                            // The feed times are Mexico local time. Converting to device-local
+                            // time, as the USGS times are, keeps them comparable with the other
+                            // sources.
+                            utime = TimeZoneInfo.ConvertTime(utime, tzMexico, TimeZoneInfo.Local);
+                            quake.Updated = utime;
+                        }
+
+                        Match mtitle = Regex.Match(item.Title, "([0-9\\.]*), (.*)");
+
+                        quake.Profundidad = float.Parse(mdesc.Groups[3].Value, CultureInfo.InvariantCulture);
+                        float lat = float.Parse(item.Lat, CultureInfo.InvariantCulture);
+                        float lon = float.Parse(item.Long, CultureInfo.InvariantCulture);
+
+                        quake.Latitud = lat;
+                        quake.Longitud = lon;
+                        quake.Magnitud = float.Parse(mtitle.Groups[1].Value, CultureInfo.InvariantCulture);
+                        quake.Title = "M " + quake.Magnitud.ToString("F1") + " - " + mtitle.Groups[2].Value;
+                        quake.Web = new Uri(url);
+
+                        // The feed has no id, so the id is built from the local date and time.
+                        // Two quakes in the same second collapse into one through the Any check
+                        // below.
+                        quake.Id = "MSSN-" + mdesc.Groups[1].Value + "-" + mdesc.Groups[2].Value.Replace(':', '-');
+                        quake.Agencia = Earthquake.DbAgency.Mexico;
+
+                        if (!temblores.Any(x => x.Id == quake.Id))
+                            temblores.Add(quake);
                     }
-
-                    Match mtitle = Regex.Match(item.Title, "([0-9\\.]*), (.*)");
-
-                    quake.Profundidad = float.Parse(mdesc.Groups[3].Value, CultureInfo.InvariantCulture);
-                    float lat = float.Parse(item.Lat, CultureInfo.InvariantCulture);
-                    float lon = float.Parse(item.Long, CultureInfo.InvariantCulture);
-
-                    quake.Latitud = lat;
-                    quake.Longitud = lon;
-                    quake.Magnitud = float.Parse(mtitle.Groups[1].Value, CultureInfo.InvariantCulture);
-                    quake.Title = "M " + quake.Magnitud.ToString("F1") + " - " + mtitle.Groups[2].Value;
-                    quake.Web = new Uri(url);
-
-                    // The feed has no id, so the id is built from the local date and time. Two
-                    // quakes in the same second collapse into one through the Any check below.
-                    quake.Id = "MSSN-" + mdesc.Groups[1].Value + "-" + mdesc.Groups[2].Value.Replace(':', '-');
-                    quake.Agencia = Earthquake.DbAgency.Mexico;
-
-                    if (!temblores.Any(x => x.Id == quake.Id))
-                        temblores.Add(quake);
+                    catch (Exception)
+                    {
+                    }
                 }
             }
             catch (Exception)
@@ -359,9 +367,8 @@ namespace Sismologia.Shared.Services
         #region API
 
         /// <summary>
-        /// The cache key includes the agency, the magnitude to one decimal and, for paging, the
-        /// "before" time. Different pages are cached separately. Without reload, the cached list is
-        /// returned.
+        /// The cache key includes the agency, the magnitude and, for paging, the "before" time.
+        /// Different pages are cached separately. Without reload, the cached list is returned.
         /// </summary>
         public async Task<List<Earthquake>> ObtenerTembloresAPI(string agency, bool reload, DateTime? last, float minGrados)
         {
@@ -369,13 +376,13 @@ namespace Sismologia.Shared.Services
 
             if (last.HasValue)
             {
-                // Caching rounds the magnitude to "F1" while the URL sends the full value. For
-                // example, 2.54 and 2.5 share the key "USGS-2.5".
-                key = string.Concat(agency, "-", minGrados.ToString("F1", CultureInfo.InvariantCulture), "-", last.Value.ToString(CultureInfo.InvariantCulture));
+                // The key holds the full magnitude that the URL sends, so 2.54 and 2.5 are cached
+                // apart.
+                key = string.Concat(agency, "-", minGrados.ToString(CultureInfo.InvariantCulture), "-", last.Value.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
-                key = agency + "-" + minGrados.ToString("F1", CultureInfo.InvariantCulture);
+                key = agency + "-" + minGrados.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!reload)
@@ -391,7 +398,7 @@ namespace Sismologia.Shared.Services
                 handler.AutomaticDecompression = System.Net.DecompressionMethods.GZip |
                                                  System.Net.DecompressionMethods.Deflate;
             }
-            var http = new HttpClient(handler);
+            using var http = new HttpClient(handler);
             http.Timeout = Constants.HttpTimeout;
 
             string url;
@@ -456,14 +463,14 @@ namespace Sismologia.Shared.Services
 
             if (last.HasValue)
             {
-                key = string.Concat(distancia.ToString(CultureInfo.InvariantCulture), "-", lat.ToString(CultureInfo.InvariantCulture), "-", lng.ToString(CultureInfo.InvariantCulture), "-", minGrados.ToString("F1", CultureInfo.InvariantCulture), "-", last.Value.ToString(CultureInfo.InvariantCulture));
+                key = string.Concat(distancia.ToString(CultureInfo.InvariantCulture), "-", lat.ToString(CultureInfo.InvariantCulture), "-", lng.ToString(CultureInfo.InvariantCulture), "-", minGrados.ToString(CultureInfo.InvariantCulture), "-", last.Value.ToString(CultureInfo.InvariantCulture));
             }
             else
             {
                 key = distancia.ToString(CultureInfo.InvariantCulture) + "-"
                     + lat.ToString(CultureInfo.InvariantCulture) + "-"
                     + lng.ToString(CultureInfo.InvariantCulture) + "-"
-                    + minGrados.ToString("F1", CultureInfo.InvariantCulture);
+                    + minGrados.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!reload)
@@ -481,7 +488,7 @@ namespace Sismologia.Shared.Services
                                                  System.Net.DecompressionMethods.Deflate;
             }
 
-            var http = new HttpClient(handler);
+            using var http = new HttpClient(handler);
             http.Timeout = Constants.HttpTimeout;
 
             string url;
@@ -513,6 +520,7 @@ namespace Sismologia.Shared.Services
                     Updated = t.Updated,
                     Web = new Uri(t.Url),
                     Comentarios = t.Comentarios,
+                    Agencia = t.Agencia,
                     CantidadComentarios = t.CantidadComentarios
                     })
                 .ToList();
