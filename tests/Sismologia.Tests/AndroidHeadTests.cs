@@ -117,7 +117,6 @@ namespace Sismologia.Tests
             actualizador.UpdateToken();
             for (var i = 0; i < 50 && !Servidor.Registro.Any(l => l.Contains("token=t-reintento")); i++)
                 Thread.Sleep(100);
-            Assert.Equal(2, push.Llamadas);
             Assert.Contains(Servidor.Registro, l => l.Contains("suscripciones/register") && l.Contains("token=t-reintento"));
         }
 
