@@ -91,8 +91,7 @@ namespace Sismologia.Forms.ViewModels
                             var parameters = new NavigationParameters();
                             parameters.Add("temblor", _temblor);
                             // "../" removes the login page, so going back from Comentar skips it.
-                            var resultado = await NavigationService.NavigateAsync("../Comentar", parameters);
-                            var ss = resultado.Success;
+                            await NavigationService.NavigateAsync("../Comentar", parameters);
                         }
                         else
                         {

@@ -143,8 +143,7 @@ namespace Sismologia.Forms.ViewModels
         public ICommand PreferenciasCommand => _preferenciasCommand
             ?? (_preferenciasCommand = new Command(async () =>
             {
-                var resultado = await NavigationService.NavigateAsync("Preferencias");
-                var success = resultado.Success;
+                await NavigationService.NavigateAsync("Preferencias");
             }));
 
         public ICommand MostrarTemblor
@@ -169,12 +168,10 @@ namespace Sismologia.Forms.ViewModels
                         {
                             foreach (var e in crex.GetErrors())
                             {
-                                var u = e.Key;
-                                var ex = e.Value;
-                                _logger.Error("MostrarTemblor: {0}: {1}", u, ex);
+                                _logger.Error("MostrarTemblor: {0}: {1}", e.Key, e.Value);
                             }
                         }
-                        if (resultado.Exception is Prism.Navigation.NavigationException navex)
+                        if (resultado.Exception is NavigationException)
                         {
                             for (var ex = resultado.Exception; ex.InnerException != null; ex = ex.InnerException)
                             {
@@ -182,9 +179,7 @@ namespace Sismologia.Forms.ViewModels
                                 {
                                     foreach (var e in innerCrex.GetErrors())
                                     {
-                                        var u = e.Key;
-                                        var ex2 = e.Value;
-                                        _logger.Error("MostrarTemblor: {0}: {1}", u, ex2);
+                                        _logger.Error("MostrarTemblor: {0}: {1}", e.Key, e.Value);
                                     }
                                 }
                             }

@@ -216,11 +216,7 @@ namespace Sismologia.Forms.Views
 
         private static IEnumerable<IFeature> CreateFeatures(IEnumerable<Temblor> temblores)
         {
-            return temblores.Select(p =>
-            {
-                var feature = new Feature { Geometry = SphericalMercator.FromLonLat(p.Location.lng, p.Location.lat).ToMPoint(), ["color"] = ColorTemblor(p) };
-                return feature;
-            });
+            return temblores.Select(p => new Feature { Geometry = SphericalMercator.FromLonLat(p.Location.lng, p.Location.lat).ToMPoint(), ["color"] = ColorTemblor(p) });
         }
 
         private static IEnumerable<IFeature> CreateFeaturesComentarios(IEnumerable<Comentario> comentarios)
@@ -231,8 +227,7 @@ namespace Sismologia.Forms.Views
             {
                 // The label column carries "Sentido" for felt reports and "Reporta" for the
                 // others. The "color" attribute is read by the layer style.
-                var feature = new Feature { Geometry = SphericalMercator.FromLonLat(p.Longitud.Value, p.Latitud.Value).ToMPoint(), [LabelColumn] = $"{(p.ComentarioLoSenti ? "Sentido" : "Reporta")}", ["color"] = LoSentiTemblor(p) };
-                return feature;
+                return new Feature { Geometry = SphericalMercator.FromLonLat(p.Longitud.Value, p.Latitud.Value).ToMPoint(), [LabelColumn] = $"{(p.ComentarioLoSenti ? "Sentido" : "Reporta")}", ["color"] = LoSentiTemblor(p) };
             });
         }
 

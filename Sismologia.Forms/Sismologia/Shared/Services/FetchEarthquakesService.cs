@@ -33,8 +33,8 @@ namespace Sismologia.Shared.Services
         private List<Earthquake> _tembloresChile;
         private List<Earthquake> _tembloresMexico;
         CultureInfo culturaChile = new CultureInfo("es-CL");
-        Regex regp = new Regex("<p [^>]*>(.*)</p>");
-        Regex rega = new Regex("<a [^>]*>(.*)</a>");
+        Regex regp = new Regex(pattern_p);
+        Regex rega = new Regex(pattern_a);
         Regex regkm = new Regex("(.*) km");
         /// <summary>
         /// Looked up lazily on the first Mexico fetch, then reused.
@@ -240,15 +240,9 @@ namespace Sismologia.Shared.Services
                         t.Updated = new DateTime(2000, 1, 1);
                     }
 
-                    double lat = 0;
-                    double lng = 0;
-
-                    lat = double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture);
-                    lng = double.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture);
-
+                    t.Latitud = double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture);
+                    t.Longitud = double.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture);
                     t.Id = "SCL-" + m.Groups[1].Value.Replace("/", "-");
-                    t.Latitud = lat;
-                    t.Longitud = lng;
                     t.Profundidad = float.Parse(CleanKM(m.Groups[7].Value), CultureInfo.InvariantCulture);
                     t.Magnitud = ParseGradoCL(m.Groups[8].Value);
                     t.Title = "M " + t.Magnitud.ToString("F1") + " - " + m.Groups[3].Value;
@@ -318,24 +312,19 @@ namespace Sismologia.Shared.Services
                         // drops only this item.
                         Match mdesc = Regex.Match(item.Description, "<p>Fecha:([0-9-]*) ([0-9:]*) [^<]*<br/>[^<]*<br/>Profundidad: ([0-9.]*)[^<]*</p>");
 
-                        DateTime utime;
-                        if (DateTime.TryParse(mdesc.Groups[1].Value + " " + mdesc.Groups[2].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out utime))
+                        if (DateTime.TryParse(mdesc.Groups[1].Value + " " + mdesc.Groups[2].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var utime))
                         {
                             // The feed times are Mexico local time. Converting to device-local
                             // time, as the USGS times are, keeps them comparable with the other
                             // sources.
-                            utime = TimeZoneInfo.ConvertTime(utime, tzMexico, TimeZoneInfo.Local);
-                            quake.Updated = utime;
+                            quake.Updated = TimeZoneInfo.ConvertTime(utime, tzMexico, TimeZoneInfo.Local);
                         }
 
                         Match mtitle = Regex.Match(item.Title, "([0-9\\.]*), (.*)");
 
                         quake.Profundidad = float.Parse(mdesc.Groups[3].Value, CultureInfo.InvariantCulture);
-                        float lat = float.Parse(item.Lat, CultureInfo.InvariantCulture);
-                        float lon = float.Parse(item.Long, CultureInfo.InvariantCulture);
-
-                        quake.Latitud = lat;
-                        quake.Longitud = lon;
+                        quake.Latitud = float.Parse(item.Lat, CultureInfo.InvariantCulture);
+                        quake.Longitud = float.Parse(item.Long, CultureInfo.InvariantCulture);
                         quake.Magnitud = float.Parse(mtitle.Groups[1].Value, CultureInfo.InvariantCulture);
                         quake.Title = "M " + quake.Magnitud.ToString("F1") + " - " + mtitle.Groups[2].Value;
                         quake.Web = new Uri(url);

@@ -51,9 +51,8 @@ namespace Sismologia.Forms.Droid.Renderers
             adView.AdUnitId = adUnitId;
             adView.AdListener = new CustomAdListener();
 
-            LinearLayout.LayoutParams layoutParameters = new LinearLayout.LayoutParams(
+            adView.LayoutParameters = new LinearLayout.LayoutParams(
                     global::Android.Views.ViewGroup.LayoutParams.WrapContent, global::Android.Views.ViewGroup.LayoutParams.WrapContent);
-            adView.LayoutParameters = layoutParameters;
 
             switch (Element.AdSize)
             {
@@ -101,8 +100,7 @@ namespace Sismologia.Forms.Droid.Renderers
             // The cast truncates, so the width never exceeds the screen.
             int adWidth = (int)(widthPixels / density);
 
-            global::Android.Gms.Ads.AdSize adSize = global::Android.Gms.Ads.AdSize.GetCurrentOrientationAnchoredAdaptiveBannerAdSize(_ctx, adWidth);
-            return adSize;
+            return global::Android.Gms.Ads.AdSize.GetCurrentOrientationAnchoredAdaptiveBannerAdSize(_ctx, adWidth);
         }
 
         /// <summary>
@@ -160,8 +158,7 @@ namespace Sismologia.Forms.Droid.Renderers
                     default:
                         // Computes a second adaptive size; it matches the one on the AdView only
                         // while screen width and orientation stay the same.
-                        int height = GetAdSize().Height;
-                        e.NewElement.HeightRequest = height;
+                        e.NewElement.HeightRequest = GetAdSize().Height;
                         break;
                 }
 
