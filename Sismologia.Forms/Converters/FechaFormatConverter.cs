@@ -12,8 +12,8 @@ namespace Sismologia.Forms.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is DateTime)
-                return TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, TimeZoneInfo.Local).ToString("g");
+            if (value is DateTime fecha)
+                return TimeZoneInfo.ConvertTimeFromUtc(fecha, TimeZoneInfo.Local).ToString("g");
 
             return string.Empty;
         }

@@ -13,12 +13,12 @@ namespace Sismologia.Forms.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is float)
-                return ((float)value).ToString("F1");
-            if (value is double)
-                return ((double)value).ToString("F1");
-            if (value is int)
-                return ((int)value).ToString("F1");
+            if (value is float f)
+                return f.ToString("F1");
+            if (value is double d)
+                return d.ToString("F1");
+            if (value is int i)
+                return i.ToString("F1");
             return string.Empty;
         }
 

@@ -112,7 +112,7 @@ namespace Sismologia.Forms.Droid
 
 
       // Notification channels exist only from API 26, so the default channel is set only there.
-      if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+      if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
       {
         FirebasePushNotificationManager.DefaultNotificationChannelId = "DefaultNotificationChannel";
         FirebasePushNotificationManager.DefaultNotificationChannelName = "General";
