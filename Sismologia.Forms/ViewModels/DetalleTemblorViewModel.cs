@@ -209,12 +209,12 @@ namespace Sismologia.Forms.ViewModels
 
             await Task.Run(async () =>
             {
-                var minMagitude = _preferenciasService.ObtieneFiltroMagnitudMinima();
+                var minMagnitude = _preferenciasService.ObtieneFiltroMagnitudMinima();
 
                 var d = _api.DetalleAsync(tid, fromCache);
-                var usaTemblores = _temblores.ObtenerTemblores("USGS", magnitudMinima: minMagitude);
-                var chileTemblores = _temblores.ObtenerTemblores("Chile", magnitudMinima: minMagitude);
-                var mexicoTemblores = _temblores.ObtenerTemblores("Mexico", magnitudMinima: minMagitude);
+                var usaTemblores = _temblores.ObtenerTemblores("USGS", magnitudMinima: minMagnitude);
+                var chileTemblores = _temblores.ObtenerTemblores("Chile", magnitudMinima: minMagnitude);
+                var mexicoTemblores = _temblores.ObtenerTemblores("Mexico", magnitudMinima: minMagnitude);
                 await Task.WhenAll(d, usaTemblores, chileTemblores, mexicoTemblores);
                 if (usaTemblores.Result != null)
                 {

@@ -92,7 +92,7 @@ namespace Sismologia.Forms.ViewModels
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
-                catch (Exception exx)
+                catch (Exception ex)
                 {
 
                 }

@@ -54,7 +54,7 @@ namespace Sismologia.Forms.Views
             ListaComentarios.ItemTemplate = new DataTemplate(() => new ComentarioTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
         }
 
-        public DetalleTemblor(INavigationService navigationServce) : this()
+        public DetalleTemblor(INavigationService navigationService) : this()
         {
             AppCenterAnalytics.TrackEvent($"Entró al View: {GetType().Name}");
 
@@ -70,14 +70,14 @@ namespace Sismologia.Forms.Views
             LocalMap.MapClicked += LocalMap_MapClicked;
             _vm.PropertyChanged += _vm_PropertyChanged;
 
-            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> o1 = Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(_vm.TembloresMapa, "CollectionChanged");
-            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> o2 = Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(_vm.TodosComentarios, "CollectionChanged");
-            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> o3 = Observable.Merge(o1, o2);
+            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> cambiosTemblores = Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(_vm.TembloresMapa, "CollectionChanged");
+            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> cambiosComentarios = Observable.FromEventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>(_vm.TodosComentarios, "CollectionChanged");
+            IObservable<EventPattern<System.Collections.Specialized.NotifyCollectionChangedEventArgs>> cambios = Observable.Merge(cambiosTemblores, cambiosComentarios);
 
             // Merged changes from both collections are throttled: a burst of notifications yields
             // one Refrescar, run 0.5 s after the last change. ObserveOn hands it back to the
             // context captured here, so the map is touched on the thread that built the page.
-            _collectionChangedSubscription = o3.Throttle(TimeSpan.FromSeconds(0.5)).ObserveOn(SynchronizationContext.Current).Subscribe((e) =>
+            _collectionChangedSubscription = cambios.Throttle(TimeSpan.FromSeconds(0.5)).ObserveOn(SynchronizationContext.Current).Subscribe((e) =>
                 {
                     Refrescar();
                 });
