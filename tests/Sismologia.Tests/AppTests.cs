@@ -6,10 +6,10 @@ using Xunit;
 namespace Sismologia.Tests
 {
     /// <summary>
-    /// Each job of the app, used from the start program as a person would, against the server
-    /// stand-in with the tests' quakes (tests/data/quakes.json, pages of two).
+    /// The app, used from the start program as a person would, against the server stand-in
+    /// with the tests' quakes (tests/data/quakes.json, pages of two).
     /// </summary>
-    public class JobsTests
+    public class AppTests
     {
         [Fact]
         public void Start_ShowsTheIntroOnce_RegistersForPush_ThenOpensTheMainPage()
