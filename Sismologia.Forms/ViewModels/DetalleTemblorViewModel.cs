@@ -340,9 +340,7 @@ namespace Sismologia.Forms.ViewModels
             nav.Add("temblor", Temblor);
             // Users who are not logged in go to Login with the same parameters instead of
             // Comentar.
-            var result = _loginService.EstaLogeado() is null ?
-                            await NavigationService.NavigateAsync("Login", nav) :
-                            await NavigationService.NavigateAsync("Comentar", nav);
+            await NavigationService.NavigateAsync(_loginService.EstaLogeado() is null ? "Login" : "Comentar", nav);
         }));
 
         ICommand _loSentiCommand;

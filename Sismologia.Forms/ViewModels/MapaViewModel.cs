@@ -92,7 +92,7 @@ namespace Sismologia.Forms.ViewModels
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -102,7 +102,7 @@ namespace Sismologia.Forms.ViewModels
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -113,7 +113,7 @@ namespace Sismologia.Forms.ViewModels
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
