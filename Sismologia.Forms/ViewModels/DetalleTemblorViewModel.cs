@@ -202,7 +202,7 @@ namespace Sismologia.Forms.ViewModels
         public async Task CargaTemblor(string tid, bool fromCache = true)
         {
             APIClient.Models.Temblor tdb = null;
-            var t = new List<Temblor>();
+            var tembloresMapa = new List<Temblor>();
             // The subscription id is read here to mark whether this device has already reported
             // this quake.
             var suscId = Preferences.Get("SuscripcionId", string.Empty);
@@ -211,27 +211,27 @@ namespace Sismologia.Forms.ViewModels
             {
                 var minMagnitude = _preferenciasService.ObtieneFiltroMagnitudMinima();
 
-                var d = _api.DetalleAsync(tid, fromCache);
+                var detalle = _api.DetalleAsync(tid, fromCache);
                 var usaTemblores = _temblores.ObtenerTemblores("USGS", magnitudMinima: minMagnitude);
                 var chileTemblores = _temblores.ObtenerTemblores("Chile", magnitudMinima: minMagnitude);
                 var mexicoTemblores = _temblores.ObtenerTemblores("Mexico", magnitudMinima: minMagnitude);
-                await Task.WhenAll(d, usaTemblores, chileTemblores, mexicoTemblores);
+                await Task.WhenAll(detalle, usaTemblores, chileTemblores, mexicoTemblores);
                 if (usaTemblores.Result != null)
                 {
-                    t.AddRange(usaTemblores.Result);
+                    tembloresMapa.AddRange(usaTemblores.Result);
                 }
 
                 if (chileTemblores.Result != null)
                 {
-                    t.AddRange(chileTemblores.Result);
+                    tembloresMapa.AddRange(chileTemblores.Result);
                 }
 
                 if (mexicoTemblores.Result != null)
                 {
-                    t.AddRange(mexicoTemblores.Result);
+                    tembloresMapa.AddRange(mexicoTemblores.Result);
                 }
 
-                tdb = d.Result;
+                tdb = detalle.Result;
             });
 
             await MainThread.InvokeOnMainThreadAsync(() =>
@@ -253,9 +253,9 @@ namespace Sismologia.Forms.ViewModels
 
                 // The quake being shown is added to the map list when none of the feeds contained
                 // it, so the map always has it.
-                if (!t.Any(tx => tx.Id == this.Temblor.Id))
+                if (!tembloresMapa.Any(tx => tx.Id == this.Temblor.Id))
                 {
-                    t.Add(this.Temblor);
+                    tembloresMapa.Add(this.Temblor);
                 }
 
                 TodosComentarios.Clear();
@@ -286,7 +286,7 @@ namespace Sismologia.Forms.ViewModels
                 // Reportes counts every report. Comentarios keeps only entries with a user name,
                 // so anonymous "felt it" reports are counted but not listed.
                 Reportado = TodosComentarios.Any(c => c.SuscripcionId == suscId);
-                CountLoSenti = TodosComentarios.Where(_ => _.ComentarioLoSenti).Count();
+                CountLoSenti = TodosComentarios.Where(c => c.ComentarioLoSenti).Count();
                 Reportes = TodosComentarios.Count();
                 Comentarios.Clear();
                 foreach (var comentario in TodosComentarios.Where(c => !string.IsNullOrEmpty(c.UserName)))
@@ -299,9 +299,9 @@ namespace Sismologia.Forms.ViewModels
                 lock (TembloresMapa)
                 {
                     TembloresMapa.Clear();
-                    foreach (var tt in t)
+                    foreach (var temblor in tembloresMapa)
                     {
-                        TembloresMapa.Add(tt);
+                        TembloresMapa.Add(temblor);
                     }
                 }
             });

@@ -74,18 +74,18 @@ namespace Sismologia.Forms.ViewModels
 
                         // A null result means authentication failed; it is shown as an error
                         // alert.
-                        var r = await _loginService.AutenticarAsync(pi);
+                        var usuario = await _loginService.AutenticarAsync(pi);
 
                         Conectando = false;
 
-                        if (r != null)
+                        if (usuario != null)
                         {
                             // Stored user details let later screens know who is commenting without
                             // logging in again.
-                            Preferences.Set("UserName", r.UserName);
-                            Preferences.Set("UserProfilePicture", r.UserProfilePicture);
-                            Preferences.Set("UserId", r.Id);
-                            Preferences.Set("ProveedorIdentidad", r.ProveedorIdentidad.ToString());
+                            Preferences.Set("UserName", usuario.UserName);
+                            Preferences.Set("UserProfilePicture", usuario.UserProfilePicture);
+                            Preferences.Set("UserId", usuario.Id);
+                            Preferences.Set("ProveedorIdentidad", usuario.ProveedorIdentidad.ToString());
 
                             _logger.Trace("LoginViewModel: cerrando");
                             var parameters = new NavigationParameters();

@@ -33,7 +33,7 @@ namespace Sismologia.Forms.ViewModels
         public IAdsService AdsService { get; }
 
         public MainPageViewModel(ILocationService locationService,
-            IPreferenciasService ips,
+            IPreferenciasService preferenciasService,
             ITembloresService temblores,
             IPushService push,
             INavigationService navigationService,
@@ -46,13 +46,13 @@ namespace Sismologia.Forms.ViewModels
             // A null source name marks the nearby list, which depends on the location service
             // instead of one agency.
             CercanosModel = new TembloresModel(this, null, AppResources.Nearby
-                , adsService, ips, temblores, locationService, "cerca.png");
+                , adsService, preferenciasService, temblores, locationService, "cerca.png");
             ChileModel = new TembloresModel(this, "Chile", AppResources.Chile
-                , adsService, ips, temblores, locationService, "chile.png");
+                , adsService, preferenciasService, temblores, locationService, "chile.png");
             USGSModel = new TembloresModel(this, "USGS", "USGS"
-                , adsService, ips, temblores, locationService, "usgs.png");
+                , adsService, preferenciasService, temblores, locationService, "usgs.png");
             MexicoModel = new TembloresModel(this, "Mexico", AppResources.Mexico
-                , adsService, ips, temblores, locationService, "mexico.png");
+                , adsService, preferenciasService, temblores, locationService, "mexico.png");
             this._pushService = push;
             _logger = logger;
             _pushTokenUpdater = pushTokenUpdater;
@@ -95,7 +95,7 @@ namespace Sismologia.Forms.ViewModels
             Refrescar();
         }
 
-        #region DesktopPanorama
+        #region Comandos
 
         public ICommand RefrescarCommand => _refrescarCommand
             ?? (_refrescarCommand = new Command(() =>

@@ -82,13 +82,13 @@ namespace Sismologia.Forms.ViewModels
                 var tembloresMapa = new List<Temblor>();
 
                 // The same minimum magnitude filter is applied to all three agencies.
-                var magmin = _preferenciasService.ObtieneFiltroMagnitudMinima();
+                var minMagnitude = _preferenciasService.ObtieneFiltroMagnitudMinima();
 
                 // Each source is fetched separately, so a failing agency leaves the others on the
                 // map.
                 try
                 {
-                    var temblores = await _temblores.ObtenerTemblores("USGS", false, 0, 0, 0, magmin, null);
+                    var temblores = await _temblores.ObtenerTemblores("USGS", false, 0, 0, 0, minMagnitude, null);
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
@@ -98,7 +98,7 @@ namespace Sismologia.Forms.ViewModels
                 }
                 try
                 {
-                    var temblores = await _temblores.ObtenerTemblores("Chile", false, 0, 0, 0, magmin, null);
+                    var temblores = await _temblores.ObtenerTemblores("Chile", false, 0, 0, 0, minMagnitude, null);
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
@@ -109,7 +109,7 @@ namespace Sismologia.Forms.ViewModels
 
                 try
                 {
-                    var temblores = await _temblores.ObtenerTemblores("Mexico", false, 0, 0, 0, magmin, null);
+                    var temblores = await _temblores.ObtenerTemblores("Mexico", false, 0, 0, 0, minMagnitude, null);
                     if (temblores != null)
                         tembloresMapa.AddRange(temblores);
                 }
