@@ -18,15 +18,14 @@ namespace Sismologia.Forms.Views {
         
         #pragma warning disable 169, 414, 649
         /// <summary>
-        /// Never assigned in this file, so unused-field warnings are silenced around it.
+        /// Set by InitializeComponent and never read, so its unused-field warnings are silenced.
         /// </summary>
         global::Xamarin.Forms.Grid ContentPanel;
         
         #pragma warning restore 169, 414, 649
         
         public Preferencias() {
-            // Loads the layout from Views/Preferencias.xaml; ContentPanel stays null until this
-            // call.
+            // Builds the layout in code; ContentPanel stays null until this call.
             this.InitializeComponent();
         }
 

@@ -533,7 +533,7 @@ namespace Sismologia.Shared.Services
             // First make a System.DateTime equivalent to the UNIX Epoch.
             DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0);
 
-            // Add the number of milayseconds in UNIX timestamp to be converted.
+            // Add the number of milliseconds in UNIX timestamp to be converted.
             dateTime = dateTime.AddMilliseconds(timestamp);// mejor!
 
             // Return the date.
